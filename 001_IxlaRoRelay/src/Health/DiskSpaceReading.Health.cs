@@ -6,6 +6,8 @@ namespace IxlaRo.Relay.Health;
 /// space usable by this process (accounting for any per-user disk quotas);
 /// <see cref="TotalBytes"/> is the full volume size.
 /// </summary>
+/// <param name="AvailableBytes">Free bytes available to the relay user on its volume.</param>
+/// <param name="TotalBytes">Total capacity of the volume.</param>
 public readonly record struct DiskSpaceReading(long AvailableBytes, long TotalBytes)
 {
     /// <summary>

@@ -6,7 +6,7 @@ namespace IxlaRo.Relay.Health;
 /// or from a cached point-in-time snapshot by
 /// <see cref="GatewayHealth.LastReport"/>.
 /// </summary>
-/// <param name="Status">The overall verdict; <see cref="GatewayHealthStatus.Critical"/> &gt; <see cref="GatewayHealthStatus.Degraded"/> &gt; <see cref="GatewayHealthStatus.Healthy"/>.</param>
+/// <param name="Status">The overall verdict; <see cref="GatewayHealthStatus.Unhealthy"/> &gt; <see cref="GatewayHealthStatus.Degraded"/> &gt; <see cref="GatewayHealthStatus.Healthy"/>.</param>
 /// <param name="Reasons">Operator-readable explanations for any non-healthy signal.</param>
 /// <param name="QueueDepth">Number of queued requests/adapter commands not yet delivered to their agent.</param>
 /// <param name="OldestQueuedAge">Age of the oldest not-yet-delivered queued item, or <c>null</c> when the queue is empty.</param>
@@ -14,7 +14,7 @@ namespace IxlaRo.Relay.Health;
 /// <param name="OldestReceiptAge">Age of the oldest delivered-but-unresolved item, or <c>null</c> when there are none.</param>
 /// <param name="DiskAvailableBytes">Free space available on the relay database volume.</param>
 /// <param name="DiskAvailablePercent">Free space on the relay database volume as a percentage of total volume size.</param>
-/// <param name="DiskPressure"><c>true</c> when low disk space is the cause of a <see cref="GatewayHealthStatus.Critical"/> verdict.</param>
+/// <param name="DiskPressure"><c>true</c> when low disk space is the cause of a <see cref="GatewayHealthStatus.Unhealthy"/> verdict.</param>
 /// <param name="StaleAgentCount">Agents whose most recent inbound contact is older than the freshness threshold (excluding <see cref="AgentState.Disabled"/>).</param>
 /// <param name="TotalAgentCount">Agents whose last poll or result-submission timestamp has been recorded since the last relay restart (see <see cref="GatewayHealth.ReportAsync"/> for why a never-polled, registration-seeded agent is excluded until observed).</param>
 /// <param name="UpstreamConnected">Whether the upstream connector's control channel is currently open.</param>

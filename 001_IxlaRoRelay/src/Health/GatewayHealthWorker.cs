@@ -112,7 +112,7 @@ namespace IxlaRo.Relay.Health
             {
                 await _connection.SendAsync(new HealthProbePush(
                     ClusterId: _options.ClusterId,
-                    OverallStatus: report.Status.ToString(),
+                    Status: report.Status.ToString(),
                     Checks: checks), ct).ConfigureAwait(false);
             }
             catch (Exception ex) when (ex is not OperationCanceledException)

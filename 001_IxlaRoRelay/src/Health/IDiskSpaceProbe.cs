@@ -19,8 +19,4 @@ namespace IxlaRo.Relay.Health
         /// </summary>
         DiskSpaceReading GetReading(string path);
     }
-
-    /// <param name="AvailableBytes">Free bytes available to the relay user on its volume.</param>
-    /// <param name="TotalBytes">Total capacity of the volume. Use 0 if unknown.</param>
-    public readonly record struct DiskSpaceReading(long AvailableBytes, long TotalBytes);
 }

@@ -1,0 +1,6 @@
+namespace IxlaRo.Relay.Health;
+
+public interface IGatewayHealthMonitor
+{
+    GatewayHealthReport GetReport();
+}
