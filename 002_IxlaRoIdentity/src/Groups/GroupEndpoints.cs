@@ -1,5 +1,4 @@
 using System.Security.Claims;
-using IxlaRo.Shared.Auth;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
@@ -147,7 +146,8 @@ public static class GroupEndpoints
 
             try
             {
-                await svc.AddMemberAsync(id, orgId.Value, req.UserId, "admin", ct);
+                if (!await svc.AddMemberAsync(id, orgId.Value, req.UserId, "admin", ct))
+                    return Results.Json(new { error = "user-not-found", userId = req.UserId }, statusCode: StatusCodes.Status404NotFound);
                 return Results.Created($"/api/v1/groups/{id}/members/{req.UserId}", new { groupId = id, userId = req.UserId });
             }
             catch (PostgresException pg) when (pg.SqlState == PostgresErrorCodes.ForeignKeyViolation)
@@ -193,7 +193,8 @@ public static class GroupEndpoints
                 var mappingId = await svc.AddRoleMappingAsync(id, orgId.Value, req, ct);
                 return Results.Created($"/api/v1/groups/{id}/role-mappings/{mappingId}", new { mappingId });
             }
-            catch (PostgresException pg) when (pg.SqlState == PostgresErrorCodes.ForeignKeyViolation)
+            catch (Exception ex) when (ex is InvalidOperationException
+                || ex is PostgresException { SqlState: PostgresErrorCodes.ForeignKeyViolation })
             {
                 return Results.Json(new { error = "role-not-found", roleId = req.RoleId }, statusCode: StatusCodes.Status404NotFound);
             }

@@ -1,4 +1,3 @@
-using IxlaRo.Identity.Audit;
 using Npgsql;
 
 namespace IxlaRo.Identity.Groups;
