@@ -74,6 +74,10 @@ public static class KeycloakAuthenticationExtensions
             o.LogoutPath       = "/api/v1/auth/logout";
             o.Cookie.HttpOnly  = true;
             o.Cookie.SecurePolicy = Microsoft.AspNetCore.Http.CookieSecurePolicy.Always;
+            // API clients send a bearer token; hand those requests to the JWT bearer scheme.
+            if (hasIdp)
+                o.ForwardDefaultSelector = ctx => ctx.Request.Headers.Authorization.ToString()
+                    .StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase) ? JwtBearerDefaults.AuthenticationScheme : null;
             o.Events           = new CookieAuthenticationEvents
             {
                 OnRedirectToLogin = ctx =>

@@ -1,47 +1,60 @@
-using System.Security.Claims;
-using System.Text.Encodings.Web;
-using Microsoft.AspNetCore.Authentication;
+using System.Net.Http.Headers;
+using System.Security.Cryptography;
+using Microsoft.AspNetCore.Authentication.JwtBearer;
+using Microsoft.AspNetCore.Authentication.OpenIdConnect;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.AspNetCore.TestHost;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Logging;
-using Microsoft.Extensions.Options;
+using Microsoft.IdentityModel.JsonWebTokens;
+using Microsoft.IdentityModel.Protocols.OpenIdConnect;
+using Microsoft.IdentityModel.Tokens;
 
 namespace IxlaRo.Tests.Identity;
 
 /// <summary>
-/// The portal as its Program builds it, on the PostgreSQL that test.sh starts; a test-only scheme
-/// takes each request's principal from the X-Test-Sub and X-Test-Org headers.
+/// The portal as its Program builds it, on the PostgreSQL that test.sh starts. The realm's
+/// metadata and a signing key made here are handed to the OIDC and JWT bearer handlers, so each
+/// client calls with a bearer token signed by that key.
 /// </summary>
 public sealed class IdentityApp : WebApplicationFactory<IxlaRo.Identity.Program>
 {
+    public const string Realm = "http://127.0.0.1:8180/realms/ixlaro";
+    private static readonly RsaSecurityKey Key = new(RSA.Create(2048));
+
     protected override void ConfigureWebHost(Microsoft.AspNetCore.Hosting.IWebHostBuilder builder) =>
         builder.ConfigureTestServices(s =>
         {
-            s.AddAuthentication().AddScheme<AuthenticationSchemeOptions, HeaderAuthHandler>("Test", null);
-            s.PostConfigure<AuthenticationOptions>(o => o.DefaultScheme = "Test");
+            var realm = new OpenIdConnectConfiguration
+            {
+                Issuer = Realm,
+                AuthorizationEndpoint = Realm + "/protocol/openid-connect/auth",
+            };
+            realm.SigningKeys.Add(Key);
+            s.Configure<JwtBearerOptions>(JwtBearerDefaults.AuthenticationScheme, o => o.Configuration = realm);
+            s.Configure<OpenIdConnectOptions>(OpenIdConnectDefaults.AuthenticationScheme, o => o.Configuration = realm);
         });
 
-    public HttpClient ClientFor(Guid? sub, Guid? org)
-    {
-        var client = CreateClient();
-        if (sub is not null) client.DefaultRequestHeaders.Add("X-Test-Sub", sub.ToString());
-        if (org is not null) client.DefaultRequestHeaders.Add("X-Test-Org", org.ToString());
-        return client;
-    }
+    public HttpClient Anonymous() => CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
 
-    private sealed class HeaderAuthHandler(
-        IOptionsMonitor<AuthenticationSchemeOptions> options, ILoggerFactory logger, UrlEncoder encoder)
-        : AuthenticationHandler<AuthenticationSchemeOptions>(options, logger, encoder)
+    public HttpClient ClientFor(Guid sub, Guid? org, params string[] roles)
     {
-        protected override Task<AuthenticateResult> HandleAuthenticateAsync()
+        var claims = new Dictionary<string, object>
         {
-            if (!Request.Headers.TryGetValue("X-Test-Sub", out var sub))
-                return Task.FromResult(AuthenticateResult.NoResult());
-            var claims = new List<Claim> { new("sub", sub.ToString()) };
-            if (Request.Headers.TryGetValue("X-Test-Org", out var org)) claims.Add(new("org_id", org.ToString()));
-            var principal = new ClaimsPrincipal(new ClaimsIdentity(claims, "Test"));
-            return Task.FromResult(AuthenticateResult.Success(new AuthenticationTicket(principal, "Test")));
-        }
+            ["sub"] = sub.ToString(),
+            ["email"] = "ada@example.com",
+            ["preferred_username"] = "ada",
+            ["realm_roles"] = roles,
+        };
+        if (org is not null) claims["org_id"] = org.ToString()!;
+        var token = new JsonWebTokenHandler().CreateToken(new SecurityTokenDescriptor
+        {
+            Issuer = Realm,
+            Audience = "ixlaro-portal",
+            Claims = claims,
+            SigningCredentials = new SigningCredentials(Key, SecurityAlgorithms.RsaSha256),
+        });
+        var client = Anonymous();
+        client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
+        return client;
     }
 }
