@@ -4,7 +4,7 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 pg_bin=/usr/lib/postgresql/15/bin
-port=${IXLARO_TEST_PG_PORT:-55433}
+port=55433
 data=$(mktemp -d)
 as_pg=()
 if [ "$(id -u)" = 0 ]; then chown postgres "$data"; as_pg=(runuser -u postgres --); fi

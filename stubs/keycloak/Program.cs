@@ -121,11 +121,8 @@ app.MapPost(basePath + "/protocol/openid-connect/token", async (HttpRequest requ
 });
 
 app.MapGet(basePath + "/protocol/openid-connect/logout", (HttpRequest request) =>
-{
-    var redirect = request.Query["post_logout_redirect_uri"].ToString();
-    if (redirect.Length == 0) return Results.Ok(new { signedOut = true });
-    return Results.Redirect(redirect + QueryString.Create("state", request.Query["state"].ToString()));
-});
+    Results.Redirect(request.Query["post_logout_redirect_uri"]
+        + QueryString.Create("state", request.Query["state"].ToString())));
 
 app.Run();
 
