@@ -141,7 +141,7 @@ public static class KeycloakAuthenticationExtensions
                 o.MapInboundClaims     = false;
                 o.TokenValidationParameters = new TokenValidationParameters
                 {
-                    ValidateAudience = false,
+                    ValidAudience    = opts.ClientId,
                     NameClaimType    = "preferred_username",
                     RoleClaimType    = opts.RolesClaim
                 };

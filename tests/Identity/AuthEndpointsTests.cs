@@ -11,7 +11,7 @@ namespace IxlaRo.Tests.Identity;
 public class AuthEndpointsTests(IdentityApp app) : IClassFixture<IdentityApp>
 {
     [Fact]
-    public async Task Me_ReturnsTheBearerTokensClaimsAndRefusesAnonymousCallers()
+    public async Task Me_ReturnsTheBearerTokensClaimsAndRefusesAnonymousCallersAndOtherClientsTokens()
     {
         var sub = Guid.NewGuid();
         var org = Guid.NewGuid();
@@ -24,6 +24,8 @@ public class AuthEndpointsTests(IdentityApp app) : IClassFixture<IdentityApp>
         Assert.Equal(org.ToString(), me.GetProperty("orgId").GetString());
         Assert.Equal(["viewer", "platform-admin"], me.GetProperty("roles").EnumerateArray().Select(r => r.GetString()));
         Assert.Equal(HttpStatusCode.Unauthorized, (await app.Anonymous().GetAsync("/api/v1/auth/me")).StatusCode);
+        var otherClient = app.ClientFor(sub, org, "other-app", ["viewer"]);
+        Assert.Equal(HttpStatusCode.Unauthorized, (await otherClient.GetAsync("/api/v1/auth/me")).StatusCode);
     }
 
     [Theory]

@@ -36,7 +36,9 @@ public sealed class IdentityApp : WebApplicationFactory<IxlaRo.Identity.Program>
 
     public HttpClient Anonymous() => CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
 
-    public HttpClient ClientFor(Guid sub, Guid? org, params string[] roles)
+    public HttpClient ClientFor(Guid sub, Guid? org, params string[] roles) => ClientFor(sub, org, "ixlaro-portal", roles);
+
+    public HttpClient ClientFor(Guid sub, Guid? org, string audience, string[] roles)
     {
         var claims = new Dictionary<string, object>
         {
@@ -49,7 +51,7 @@ public sealed class IdentityApp : WebApplicationFactory<IxlaRo.Identity.Program>
         var token = new JsonWebTokenHandler().CreateToken(new SecurityTokenDescriptor
         {
             Issuer = Realm,
-            Audience = "ixlaro-portal",
+            Audience = audience,
             Claims = claims,
             SigningCredentials = new SigningCredentials(Key, SecurityAlgorithms.RsaSha256),
         });

@@ -214,7 +214,7 @@ public static class GroupEndpoints
             var orgId = ctx.User.GetOrgId();
             if (orgId is null) return Results.Unauthorized();
 
-            var found = await svc.RemoveRoleMappingAsync(mappingId, orgId.Value, ct);
+            var found = await svc.RemoveRoleMappingAsync(id, mappingId, orgId.Value, ct);
             return found ? Results.NoContent() : Results.NotFound(new { error = "role-mapping-not-found", mappingId });
         })
         .WithSummary("Remove a group-to-role mapping.");

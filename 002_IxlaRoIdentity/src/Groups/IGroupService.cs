@@ -14,5 +14,5 @@ public interface IGroupService
     Task<bool> AddMemberAsync(Guid groupId, Guid orgId, Guid userId, string addedBy = "admin", CancellationToken ct = default);
     Task<bool> RemoveMemberAsync(Guid groupId, Guid orgId, Guid userId, CancellationToken ct = default);
     Task<Guid> AddRoleMappingAsync(Guid groupId, Guid orgId, AddGroupRoleMappingRequest request, CancellationToken ct = default);
-    Task<bool> RemoveRoleMappingAsync(Guid mappingId, Guid orgId, CancellationToken ct = default);
+    Task<bool> RemoveRoleMappingAsync(Guid groupId, Guid mappingId, Guid orgId, CancellationToken ct = default);
 }

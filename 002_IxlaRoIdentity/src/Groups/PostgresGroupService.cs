@@ -321,14 +321,14 @@ public sealed class PostgresGroupService : IGroupService
             : throw new InvalidOperationException("Group or role is unavailable in the requested organization.");
     }
 
-    public async Task<bool> RemoveRoleMappingAsync(Guid mappingId, Guid orgId, CancellationToken ct = default)
+    public async Task<bool> RemoveRoleMappingAsync(Guid groupId, Guid mappingId, Guid orgId, CancellationToken ct = default)
     {
         await using var conn = await _db.OpenConnectionAsync(ct);
-        // Mappings are deleted by mapping_id alone within the org, so the group is not checked
-        // here.
+        // A mapping is deleted only under its own group within the org.
         await using var cmd  = new NpgsqlCommand(
-            "DELETE FROM core.group_role_mappings WHERE mapping_id = @mapping_id AND org_id = @org_id", conn);
+            "DELETE FROM core.group_role_mappings WHERE mapping_id = @mapping_id AND group_id = @group_id AND org_id = @org_id", conn);
         cmd.Parameters.AddWithValue("@mapping_id", mappingId);
+        cmd.Parameters.AddWithValue("@group_id", groupId);
         cmd.Parameters.AddWithValue("@org_id", orgId);
 
         var rows = await cmd.ExecuteNonQueryAsync(ct);
