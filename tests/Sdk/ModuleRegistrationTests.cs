@@ -8,7 +8,7 @@ namespace IxlaRo.Tests.Sdk;
 public class ModuleRegistrationTests
 {
     [Fact]
-    public async Task MapIxlaRoModule_ResolvesOneInstanceForBothServiceTypesAndAppliesOptions()
+    public async Task MapIxlaRoModule_ResolvesOneInstanceForBothServiceTypesOfEachModuleAndAppliesOptions()
     {
         var services = new ServiceCollection();
         ModuleOptions? seen = null;
@@ -19,8 +19,11 @@ public class ModuleRegistrationTests
             seen = o;
         });
 
+        services.MapIxlaRoModule<OtherModule>();
+
         await using var provider = services.BuildServiceProvider();
-        Assert.Same(provider.GetRequiredService<IIxlaRoModule>(), provider.GetRequiredService<SampleModule>());
+        Assert.Equal([provider.GetRequiredService<SampleModule>(), provider.GetRequiredService<OtherModule>()],
+            provider.GetServices<IIxlaRoModule>());
         Assert.Equal(ManifestValidationMode.Lenient, seen!.ValidationMode);
     }
 
@@ -53,6 +56,16 @@ public class ModuleRegistrationTests
     private sealed class SampleModule : IIxlaRoModule
     {
         public ModuleInfo Info { get; } = new("sample", "1.0.0");
+        public void ConfigureServices(IServiceCollection services) { }
+        public Task ConfigureAsync(IModuleContext context, CancellationToken ct) => Task.CompletedTask;
+        public Task StartAsync(CancellationToken ct) => Task.CompletedTask;
+        public Task StopAsync(CancellationToken ct) => Task.CompletedTask;
+        public ValueTask DisposeAsync() => ValueTask.CompletedTask;
+    }
+
+    private sealed class OtherModule : IIxlaRoModule
+    {
+        public ModuleInfo Info { get; } = new("other", "1.0.0");
         public void ConfigureServices(IServiceCollection services) { }
         public Task ConfigureAsync(IModuleContext context, CancellationToken ct) => Task.CompletedTask;
         public Task StartAsync(CancellationToken ct) => Task.CompletedTask;

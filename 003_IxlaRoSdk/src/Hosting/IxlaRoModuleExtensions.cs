@@ -17,10 +17,10 @@ public static class IxlaRoModuleExtensions
         // A null callback leaves the defaults; options are settled before registration.
         configure?.Invoke(options);
 
-        services.AddSingleton<IIxlaRoModule, TModule>();
-        // Resolving through the interface registration makes both service types share one instance
-        // rather than constructing TModule twice.
-        services.AddSingleton<TModule>(sp => (TModule)sp.GetRequiredService<IIxlaRoModule>());
+        services.AddSingleton<TModule>();
+        // Resolving the interface through the concrete registration makes both service types share
+        // one instance rather than constructing TModule twice, however many modules are registered.
+        services.AddSingleton<IIxlaRoModule>(sp => sp.GetRequiredService<TModule>());
 
         return new IxlaRoModuleBuilder(services, typeof(TModule), options);
     }
