@@ -53,7 +53,7 @@ public class ModuleRegistrationTests
         Assert.Equal(["ready", "db"], entry.Value.Tags);
     }
 
-    private sealed class SampleModule : IIxlaRoModule
+    private class SampleModule : IIxlaRoModule
     {
         public ModuleInfo Info { get; } = new("sample", "1.0.0");
         public void ConfigureServices(IServiceCollection services) { }
@@ -63,15 +63,7 @@ public class ModuleRegistrationTests
         public ValueTask DisposeAsync() => ValueTask.CompletedTask;
     }
 
-    private sealed class OtherModule : IIxlaRoModule
-    {
-        public ModuleInfo Info { get; } = new("other", "1.0.0");
-        public void ConfigureServices(IServiceCollection services) { }
-        public Task ConfigureAsync(IModuleContext context, CancellationToken ct) => Task.CompletedTask;
-        public Task StartAsync(CancellationToken ct) => Task.CompletedTask;
-        public Task StopAsync(CancellationToken ct) => Task.CompletedTask;
-        public ValueTask DisposeAsync() => ValueTask.CompletedTask;
-    }
+    private sealed class OtherModule : SampleModule;
 
     private sealed class SampleHealthCheck : IHealthCheck
     {
