@@ -2,10 +2,10 @@ using Npgsql;
 
 namespace IxlaRo.Identity.Groups;
 
-// CG-FS-009-T5 — Postgres implementation of IGroupService.
+// Postgres implementation of IGroupService.
 //
 // All mutations enforce org_id isolation: every WHERE clause includes org_id so one org
-// can never modify another org's groups, memberships, or role mappings (DD-DB-05 / ADR-D05).
+// can never modify another org's groups, memberships, or role mappings.
 
 public sealed class PostgresGroupService : IGroupService
 {
