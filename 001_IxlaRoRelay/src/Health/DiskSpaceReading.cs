@@ -2,7 +2,7 @@ namespace IxlaRo.Relay.Health;
 
 /// <summary>
 /// One sample of the relay database volume's free-space state, as reported by
-/// <see cref="IDiskSpaceProbe.ProbeAsync"/>. <see cref="AvailableBytes"/> is the
+/// <see cref="IDiskSpaceProbe.GetReading"/>. <see cref="AvailableBytes"/> is the
 /// space usable by this process (accounting for any per-user disk quotas);
 /// <see cref="TotalBytes"/> is the full volume size.
 /// </summary>

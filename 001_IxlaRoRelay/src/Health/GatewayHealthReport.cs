@@ -2,9 +2,7 @@ namespace IxlaRo.Relay.Health;
 
 /// <summary>
 /// The relay's current health verdict plus the underlying metrics that drive it.
-/// Produced on demand by <see cref="GatewayHealth.ReportAsync"/>
-/// or from a cached point-in-time snapshot by
-/// <see cref="GatewayHealth.LastReport"/>.
+/// Produced on demand by <see cref="IGatewayHealthMonitor.GetReport"/>.
 /// </summary>
 /// <param name="Status">The overall verdict; <see cref="GatewayHealthStatus.Unhealthy"/> &gt; <see cref="GatewayHealthStatus.Degraded"/> &gt; <see cref="GatewayHealthStatus.Healthy"/>.</param>
 /// <param name="Reasons">Operator-readable explanations for any non-healthy signal.</param>
@@ -15,8 +13,8 @@ namespace IxlaRo.Relay.Health;
 /// <param name="DiskAvailableBytes">Free space available on the relay database volume.</param>
 /// <param name="DiskAvailablePercent">Free space on the relay database volume as a percentage of total volume size.</param>
 /// <param name="DiskPressure"><c>true</c> when low disk space is the cause of a <see cref="GatewayHealthStatus.Unhealthy"/> verdict.</param>
-/// <param name="StaleAgentCount">Agents whose most recent inbound contact is older than the freshness threshold (excluding <see cref="AgentState.Disabled"/>).</param>
-/// <param name="TotalAgentCount">Agents whose last poll or result-submission timestamp has been recorded since the last relay restart (see <see cref="GatewayHealth.ReportAsync"/> for why a never-polled, registration-seeded agent is excluded until observed).</param>
+/// <param name="StaleAgentCount">Agents whose most recent inbound contact is older than the freshness threshold (excluding disabled agents).</param>
+/// <param name="TotalAgentCount">Agents whose last poll or result-submission timestamp has been recorded since the last relay restart (a never-polled, registration-seeded agent is excluded until observed).</param>
 /// <param name="UpstreamConnected">Whether the upstream connector's control channel is currently open.</param>
 /// <param name="UpstreamDisconnectedFor">If not connected, how long the channel has been down; <c>null</c> when connected.</param>
 /// <param name="UpstreamConsecutiveFailures">Consecutive connection attempts that ended without an established channel.</param>
