@@ -1,5 +1,6 @@
 using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Authentication.Cookies;
+using Microsoft.AspNetCore.Authentication.OpenIdConnect;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
@@ -27,7 +28,7 @@ public static class AuthEndpoints
             if (!IsLocalUrl(returnUrl))
                 returnUrl = "/";
             var props     = new AuthenticationProperties { RedirectUri = returnUrl };
-            return Results.Challenge(props, ["OpenIdConnect"]);
+            return Results.Challenge(props, [OpenIdConnectDefaults.AuthenticationScheme]);
         });
 
         // ── Logout ─────────────────────────────────────────────────────────────
@@ -37,11 +38,11 @@ public static class AuthEndpoints
 
             // Optionally initiate RP-initiated logout at the IDP
             var schemeProvider = ctx.RequestServices.GetRequiredService<IAuthenticationSchemeProvider>();
-            var oidcScheme     = await schemeProvider.GetSchemeAsync("OpenIdConnect");
+            var oidcScheme     = await schemeProvider.GetSchemeAsync(OpenIdConnectDefaults.AuthenticationScheme);
             if (oidcScheme is not null)
             {
                 await ctx.SignOutAsync(
-                    "OpenIdConnect",
+                    OpenIdConnectDefaults.AuthenticationScheme,
                     new AuthenticationProperties { RedirectUri = "/login" });
             }
             else

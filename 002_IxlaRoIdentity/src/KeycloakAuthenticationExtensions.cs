@@ -85,7 +85,7 @@ public static class KeycloakAuthenticationExtensions
                     // API paths: return 401 JSON instead of redirecting to HTML
                     if (ctx.Request.Path.StartsWithSegments("/api"))
                     {
-                        ctx.Response.StatusCode  = 401;
+                        ctx.Response.StatusCode  = StatusCodes.Status401Unauthorized;
                         ctx.Response.ContentType = "application/json";
                         return ctx.Response.WriteAsync(
                             """{"error":"unauthorized","message":"Authentication required."}""");
@@ -97,7 +97,7 @@ public static class KeycloakAuthenticationExtensions
                 {
                     if (ctx.Request.Path.StartsWithSegments("/api"))
                     {
-                        ctx.Response.StatusCode  = 403;
+                        ctx.Response.StatusCode  = StatusCodes.Status403Forbidden;
                         ctx.Response.ContentType = "application/json";
                         return ctx.Response.WriteAsync(
                             """{"error":"forbidden","message":"Insufficient permissions."}""");
